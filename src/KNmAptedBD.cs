@@ -90,14 +90,10 @@ namespace KNmAptedBD
             }
             catch (TimeoutException e)
             {
+                // The server may have applied the delta before the timeout, so it is not sent
+                // again: the session is rebuilt for the next call and the timeout is reported.
                 this.InicializaServer();
-                object dummy = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount,ref OwnerData);
-                if (dummy == null)
-                {
-                    return DBNull.Value;
-                }
-                return dummy;
-                
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -609,16 +605,10 @@ namespace KNmAptedBD
             }
             catch (TimeoutException e)
             {
-                
+                // The server may have run the statement before the timeout, so it is not sent
+                // again: the session is rebuilt for the next call and the timeout is reported.
                 this.InicializaServer();
-                Object[] pDataIN3 = (object[])pDataIN;
-                
-                object[] pDataOUT2;
-                
-                int dummy2 = com.EjecutarSQL(pDataIN3, out pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-                return dummy2;
-
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -640,8 +630,9 @@ namespace KNmAptedBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces com with a new channel. ProgramLogin must be called again after this,
-            // because the service session starts without a login.
+            // Aborts the previous channel and replaces com with a new one. ProgramLogin must be
+            // called again after this, because the service session starts without a login.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmAptedWCF>(valueA, valueB).Channel;
         }
 

@@ -148,6 +148,19 @@ namespace KNmAptedBD.Tests
             object dataOut;
             apted.Generic(new object[] { 1 }, out dataOut);
 
+            // After a timeout the server may already have run the call: EjecutarSQL and
+            // AS_ApplyUpdates rebuild the session for the next call but do not send it again.
+            Reiniciar();
+            string error;
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => apted.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error)).Message);
+            Assert.Equal(1, apted.Generic(new object[] { 1 }, out dataOut));
+
+            Reiniciar();
+            int errorCount;
+            object ownerData = null;
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => apted.AS_ApplyUpdates("Nomina", new object[] { 1 }, 0, out errorCount, ref ownerData)).Message);
+            Assert.Equal(1, apted.Generic(new object[] { 1 }, out dataOut));
+
             Reiniciar();
             Assert.Throws<COMException>(() => apted.Generic(new object[] { 1 }, out dataOut));
         }
