@@ -57,14 +57,14 @@ namespace KNmAptedBD
             try
             {
                 //Llama al Wrapper
-                object dummy = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull.Value, so the COM client receives a Null
                 // variant instead of an empty one.
-                if (dummy == null)
+                if (resultado == null)
                 {
                     return DBNull.Value;
                 }
-                return dummy;
+                return resultado;
             }
             catch (FaultException e)
             {
@@ -80,12 +80,12 @@ namespace KNmAptedBD
                 // Retries once only. An exception thrown inside a catch block is not handled by
                 // the catch clauses of the same try. If the retry fails, the WCF exception reaches
                 // the caller without being wrapped in a COMException.
-                object dummy = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount,ref OwnerData);
-                if (dummy == null)
+                object resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount,ref OwnerData);
+                if (resultado == null)
                 {
                     return DBNull.Value;
                 }
-                return dummy;
+                return resultado;
                 
             }
             catch (TimeoutException e)
@@ -347,9 +347,9 @@ namespace KNmAptedBD
                 Object[] pDataIn = (object[])p_data_in;
                 Object[] dataOut;
                 
-                int dummy=com.ProgramLogin(pDataIn, out dataOut, out p_txtError);
+                int resultado=com.ProgramLogin(pDataIn, out dataOut, out p_txtError);
                 p_data_out = dataOut;
-                return dummy;
+                return resultado;
             }
             catch (FaultException e)
             {
@@ -395,11 +395,11 @@ namespace KNmAptedBD
             try
             {
                 Object[] dataOut;
-                int dummy=com.Generic(pdataIN2, out dataOut);
+                int resultado=com.Generic(pdataIN2, out dataOut);
 
                 pDataOUT = dataOut;
 
-                return dummy;
+                return resultado;
                 
             }
             catch (FaultException e)
@@ -514,8 +514,8 @@ namespace KNmAptedBD
             {
                 Object[] pDataIN2 = (object[])pDataIN;
 
-                int dummy=com.GenerarRMT(pDataIN2);
-                return dummy;
+                int resultado=com.GenerarRMT(pDataIN2);
+                return resultado;
                 
             }
             catch (FaultException e)
@@ -574,10 +574,10 @@ namespace KNmAptedBD
 
                 object[] dataOut;
                 
-                int dummy=com.EjecutarSQL(pDataIN2, out dataOut, out pStError);
+                int resultado=com.EjecutarSQL(pDataIN2, out dataOut, out pStError);
                 pDataOUT = dataOut;
 
-                return dummy ;
+                return resultado ;
                 
             }
             catch (FaultException e)
@@ -598,9 +598,9 @@ namespace KNmAptedBD
                 
                 // pStError is assigned by this retry. If the retry throws instead, the exception
                 // propagates unwrapped.
-                int dummy2 =com.EjecutarSQL(pDataIN3, out pDataOUT2, out pStError);
+                int resultado =com.EjecutarSQL(pDataIN3, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
-                return dummy2;
+                return resultado;
                 
             }
             catch (TimeoutException e)
