@@ -290,7 +290,7 @@ namespace KNmAptedBD
             {
                 this.InicializaServer();
                 
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); ;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
                 
             }
             catch (TimeoutException e)
@@ -514,8 +514,7 @@ namespace KNmAptedBD
             {
                 Object[] pDataIN2 = (object[])pDataIN;
 
-                int resultado=com.GenerarRMT(pDataIN2);
-                return resultado;
+                return com.GenerarRMT(pDataIN2);
                 
             }
             catch (FaultException e)
